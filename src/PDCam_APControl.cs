@@ -1,0 +1,10 @@
+namespace PDCViewer
+{
+    class PDCam_ApControl
+    {
+        public PDCam_ApControl()
+        {
+
+        }
+    }
+}
