@@ -9,7 +9,6 @@ using OpenCvSharp.Extensions;
 using System.Windows.Threading;
 
 using System.Windows.Media.Media3D;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 
 using System.Windows.Markup;
 using System.Device.Location;
@@ -33,9 +32,12 @@ namespace PDCViewer
         /// </summary>
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // The cast throws if the DataContext is not a DiscoverCamStatus, and a null
-            // DataContext fails at the first member access below.
-            PDCam_SearchCam.DiscoverCamStatus data = (PDCam_SearchCam.DiscoverCamStatus)this.DataContext;
+            // A row that leaves its list gets a placeholder DataContext, which is skipped.
+            PDCam_SearchCam.DiscoverCamStatus data = this.DataContext as PDCam_SearchCam.DiscoverCamStatus;
+            if (data == null)
+            {
+                return;
+            }
 
             lbIpAddr.Content = data.IpAddr;                             //  IPAddress
             lbCamName.Content = data.HostName;                          //  CameraName

@@ -8,7 +8,6 @@ using OpenCvSharp.Extensions;
 using System.Windows.Threading;
 
 using System.Windows.Media.Media3D;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 
 using System.Windows.Markup;
 using System.Device.Location;
@@ -34,9 +33,12 @@ namespace PDCViewer
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Throws unless the DataContext is a CameraData, and fails on null at the first member
-            // access below.
-            CameraData data = (CameraData)this.DataContext;
+            // A row that leaves its list gets a placeholder DataContext, which is skipped.
+            CameraData data = this.DataContext as CameraData;
+            if (data == null)
+            {
+                return;
+            }
 
             txCamName.Content = data.CameraName;                //  CameraName
             txCamID.Content = data.Serial;                      //  Serial

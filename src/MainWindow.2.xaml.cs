@@ -1,4 +1,3 @@
-using PDCViewer.Common;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1372,6 +1371,7 @@ namespace PDCViewer
         // カメラリスト内削除ボタン
         private void ListItem_RegistCamList_RemoveClick(object sender, RoutedEventArgs e)
         {
+            listCameraList.SelectedItem = ((FrameworkElement)e.Source).DataContext;
             int sel = listCameraList.SelectedIndex;
             // The index is captured before the confirmation dialog, and that row is removed only
             // on OK.
@@ -1386,6 +1386,7 @@ namespace PDCViewer
         // カメラリスト内設定変更ボタン
         private void ListItem_RegistCamList_ConfigClick(object sender, RoutedEventArgs e)
         {
+            listCameraList.SelectedItem = ((FrameworkElement)e.Source).DataContext;
             CamSettingWindow p = new CamSettingWindow(camList[listCameraList.SelectedIndex]);
             p.Owner = Window.GetWindow(this);
             p.ShowDialog();
@@ -1625,12 +1626,34 @@ namespace PDCViewer
 
         private void btCapAll_Click(object sender, RoutedEventArgs e)
         {
-
+            if (!camDispList.Any(disp => disp.isEnableCam) || (saveFolderPath == "" && !getSaveFolder()))
+            {
+                return;
+            }
+            foreach (CameraDisplayControl disp in camDispList.Where(disp => disp.isEnableCam))
+            {
+                disp.Capture();
+            }
         }
 
         private void btRecAll_Click(object sender, RoutedEventArgs e)
         {
-
+            // Any recording display means stop all; otherwise every running display starts.
+            if (camDispList.Any(disp => disp.isRec))
+            {
+                foreach (CameraDisplayControl disp in camDispList.Where(disp => disp.isRec))
+                {
+                    disp.RecStop();
+                }
+            }
+            else if (camDispList.Any(disp => disp.isEnableCam) && (saveFolderPath != "" || getSaveFolder()))
+            {
+                foreach (CameraDisplayControl disp in camDispList.Where(disp => disp.isEnableCam))
+                {
+                    disp.RecStart(saveFolderPath);
+                }
+            }
+            selectChangeUiUpdate();
         }
 
         private void btAdjust_Checked(object sender, RoutedEventArgs e)
