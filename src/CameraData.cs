@@ -16,7 +16,7 @@ namespace PDCViewer
 		public int notExistCount = 0;
 		public bool isExist = false;
 		public bool isReverse = false;
-		public ImageAngle angle = ImageAngle.Angle_0;
+		public ImageAngle angle = ImageAngle.Angle0;
 		public bool CloudPiEnable = false;
 		public int monitoringDelta = 0;
 		public bool cautionFFC = false;
