@@ -33,6 +33,7 @@ namespace PDCViewer.Tests
 
             Assert.Equal(designer, ResxNames("src/Properties/Resources.resx"));
             Assert.Equal(designer.Where(n => n != "fever"), ResxNames("src/Properties/Resources.ja-JP.resx"));
+            Assert.Equal(new FileInfo(SourceFile("src/sound/fever.wav")).Length, Properties.Resources.fever.Length);
         }
 
         [Fact]
