@@ -180,7 +180,7 @@ namespace PDCViewer
                         switch (readState)
                         {
                             case ReadState.WaitHeader:
-                                if (cStream.Read(tmpByte, 0, 1) > 0)
+                                if (ReadStream(tmpByte, 0, 1) > 0)
                                 {
                                     if (tmpByte[0] == head[recvStep])
                                     {
@@ -198,7 +198,7 @@ namespace PDCViewer
                                 }
                                 break;
                             case ReadState.WaitRecvCmd:
-                                recvBytes += cStream.Read(tmpByte, recvBytes, (8 - recvBytes));
+                                recvBytes += ReadStream(tmpByte, recvBytes, (8 - recvBytes));
                                 if (recvBytes == 8)
                                 {
                                     recvCmd = (UInt32)((tmpByte[0] << 24) | (tmpByte[1] << 16) | (tmpByte[2] << 8) | (tmpByte[3]));
@@ -225,7 +225,7 @@ namespace PDCViewer
                                 {
                                     Array.Resize(ref payload, (int)Math.Min((long)recvPayloadLength, (long)payload.Length * 2));
                                 }
-                                recvBytes += cStream.Read(payload, recvBytes, (payload.Length - recvBytes));
+                                recvBytes += ReadStream(payload, recvBytes, (payload.Length - recvBytes));
                                 if (recvBytes == recvPayloadLength)
                                 {
                                     // payload解析
@@ -266,6 +266,20 @@ namespace PDCViewer
         }
 
         private enum ReadState { WaitHeader, WaitRecvCmd, WaitPayload };
+
+        /// <summary>
+        /// A read that returns nothing means the camera closed the connection, and fails as a
+        /// broken read does.
+        /// </summary>
+        private int ReadStream(byte[] buffer, int offset, int count)
+        {
+            int read = cStream.Read(buffer, offset, count);
+            if (read == 0 && count > 0)
+            {
+                throw new IOException("the camera closed the connection");
+            }
+            return read;
+        }
 
         private void AnalyzePayload(UInt32 cmd, byte[] payload)
         {

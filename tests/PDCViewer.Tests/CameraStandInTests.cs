@@ -145,6 +145,26 @@ namespace PDCViewer.Tests
         }
 
         [Fact]
+        public void DisconnectedFollowsWhenTheCameraClosesTheConnection()
+        {
+            var ctrl = new PDCam_CameraControl("127.0.0.1");
+            var replies = new Replies(ctrl);
+            ctrl.Start();
+            try
+            {
+                Assert.Equal(PDCam_CameraControl.ConnectState.Connected, Next(replies.States));
+
+                ctrl.Reboot();
+
+                Assert.Equal(PDCam_CameraControl.ConnectState.Disconnected, Next(replies.States));
+            }
+            finally
+            {
+                ctrl.Stop();
+            }
+        }
+
+        [Fact]
         public void ConnectionFailsWhereNothingListens()
         {
             var ctrl = new PDCam_CameraControl("127.0.0.2");
