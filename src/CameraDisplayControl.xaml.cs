@@ -75,6 +75,15 @@ namespace PDCViewer
         public CameraDisplayControl()
         {
             InitializeComponent();
+            // The receive thread is a foreground thread, so a running camera is ended when the
+            // application shuts down, after MainWindow has saved the camera list.
+            Dispatcher.ShutdownStarted += (sender, e) =>
+            {
+                if (isEnableCam)
+                {
+                    End();
+                }
+            };
         }
 
         #region 表示設定 (CameraData に保存)
