@@ -99,26 +99,49 @@ namespace PDCViewer
             }
         }
 
+        private readonly object recvLock = new object();
+        private bool recvRunning;
+
         /// <summary>
-        /// If a receive loop is already running, this call starts nothing new. The running loop
-        /// keeps the receive timeout it was started with.
+        /// If a receive loop is already running, even one that was stopped and still waits in
+        /// Receive, this call starts nothing new and that loop goes on. The running loop keeps the
+        /// receive timeout it was started with.
         /// </summary>
         private async void startRecvTask(int timeout_ms)
         {
             if (recvEnable != true)
             {
+                lock (recvLock)
+                {
+                    // Both flags are set before the task starts, so only one loop ever uses
+                    // recvClient.
+                    recvEnable = true;
+                    if (recvRunning)
+                    {
+                        return;
+                    }
+                    recvRunning = true;
+                }
                 await Task.Run(() =>
                 {
-                    // The flag is set inside the task, so two calls made close together can both
-                    // pass the check above before either sets it.
-                    recvEnable = true;
-                    recvUdp(timeout_ms);
-                    if (recvClient != null)
+                    while (recvRunning)
                     {
-                        recvClient.Close();
-                        recvClient = null;
+                        recvUdp(timeout_ms);
+                        lock (recvLock)
+                        {
+                            // A start that came after the loop saw the stop found it still
+                            // running, so the loop goes on for it.
+                            if (!recvEnable)
+                            {
+                                if (recvClient != null)
+                                {
+                                    recvClient.Close();
+                                    recvClient = null;
+                                }
+                                recvRunning = false;
+                            }
+                        }
                     }
-                    recvEnable = false;
                 });
             }
         }
