@@ -85,7 +85,7 @@ namespace PDCViewer
         /// </summary>
         private void SearchCam_onTimeout()
         {
-            if (!isSearchCompleted)
+            if (!isSearchCompleted && !isClosing)
             {
                 if (searchCam != null)
                 {
@@ -373,11 +373,12 @@ namespace PDCViewer
 
         private void CamConfig_wifiList_Click(object sender, RoutedEventArgs e)
         {
-            // ButtonBase.Click bubbles up from the column headers. Clicking the padding header to
-            // the right of the columns gives a header whose Column is null.
-            GridViewColumnHeader header = (GridViewColumnHeader)e.OriginalSource;
+            // ButtonBase.Click bubbles up from the column headers, and also from the scroll bar's
+            // buttons, which are no header. Clicking the padding header to the right of the
+            // columns gives a header whose Column is null.
+            GridViewColumnHeader header = e.OriginalSource as GridViewColumnHeader;
 
-            if(header.Column == null)
+            if(header == null || header.Column == null)
             {
                 return;
             }
