@@ -307,6 +307,7 @@ namespace PDCViewer
             item2.Unchecked += delegate(object s, RoutedEventArgs e)
             {
                 Properties.Settings.Default.AlertLogEnable = false;
+                alertLogEnable = false;
             };
             // Assigning true raises Checked. With no save folder, the folder dialog can appear
             // during startup.
@@ -687,11 +688,13 @@ namespace PDCViewer
         {
             try
             {
-                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
-                BinaryFormatter bf = new BinaryFormatter();
-                object obj = bf.Deserialize(fs);
-                fs.Close();
-                return obj;
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    BinaryFormatter bf = new BinaryFormatter();
+                    object obj = bf.Deserialize(fs);
+                    fs.Close();
+                    return obj;
+                }
             }
             catch (Exception e)
             {
