@@ -441,7 +441,10 @@ namespace PDCViewer
             {
                 uid = Encoding.UTF8.GetString(payload.Skip(3).ToArray());
             }
-            onRecvCloudPiSetting(uid);
+            if (onRecvCloudPiSetting != null)
+            {
+                onRecvCloudPiSetting(uid);
+            }
         }
 
         public void ExecuteFFC()
