@@ -338,7 +338,7 @@ namespace PDCViewer
 
 			// Status is decided only once the buffer holds five entries; earlier calls keep the
 			// previous status.
-			if (mCautionBufNum == MONITORING_PREV_NUM_MAX)
+			if (mCautionBufNum == CAUTION_BUF_NUM_MAX)
             {
 				byte tmp = mCautionBuf[0];
 				for (int i = 1; i < mCautionBufNum; i++)
@@ -509,7 +509,7 @@ namespace PDCViewer
 					}
 					else
 					{
-						thre1 = CAUTION_HIGH1;
+						thre1 = (int)LOW_THRE.Lepton25;
 					}
 				}
 				else
@@ -520,7 +520,7 @@ namespace PDCViewer
 					}
 					else
 					{
-						thre1 = CAUTION_HIGH2;
+						thre1 = (int)LOW_THRE.Lepton35;
 					}
 				}
 			}
@@ -567,7 +567,7 @@ namespace PDCViewer
 					}
 					else
 					{
-						thre1 = CAUTION_HIGH1;
+						thre1 = (int)LOW_THRE.Lepton25;
 					}
 				}
 				else
@@ -578,7 +578,7 @@ namespace PDCViewer
 					}
 					else
 					{
-						thre1 = CAUTION_HIGH2;
+						thre1 = (int)LOW_THRE.Lepton35;
 					}
 				}
 			}

@@ -1779,14 +1779,14 @@ namespace PDCViewer
         {
             if (selectedDisp != null)
             {
-                bool isNaN = false;
+                bool isValid = false;
                 string strValue = tbDigitsTempBase.Text;
                 double val = -0.01;
                 int resValue = -1;
                 // Blank input stores 0, which the text box shows as blank.
                 if (string.IsNullOrWhiteSpace(strValue))
                 {
-                    isNaN = true;
+                    isValid = true;
                     val = 00.00;
                     resValue = (int)(val * 100.0);
                 }
@@ -1799,12 +1799,12 @@ namespace PDCViewer
                         // and stored in hundredths; example: "35.0" becomes 3500.
                         if (val >= 30.0 && val <= 37.0)
                         {
-                            isNaN = true;
+                            isValid = true;
                             resValue = (int)(Math.Round(val, 1, MidpointRounding.AwayFromZero) * 100.0);
                         }
                     }
                 }
-                if (isNaN)
+                if (isValid)
                 {
                     selectedDisp.CamDigitsTempBase = resValue;
                     

@@ -76,12 +76,12 @@ namespace PDCViewer
             this.Dispatcher.Invoke(
                 delegate
                 {
-                    bool isExist = true;
+                    bool isNew = true;
                     foreach (var exist in existCamList)
                     {
                         if (exist.Serial == camStatus.Serial)
                         {
-                            isExist = false;
+                            isNew = false;
                             break;
                         }
                     }
@@ -93,7 +93,7 @@ namespace PDCViewer
                             break;
                         }
                     }
-                    if (isExist == true)
+                    if (isNew == true)
                     {
                         existCamList.Add(camStatus);
                         listCamItems.Items.Refresh();
