@@ -39,7 +39,7 @@ namespace PDCViewer
 		/// <summary>
 		/// -27315 is the "no value" marker used in BaseMonitorInfo.
 		/// </summary>
-		public int monitoringTemp = -27315;
+		public int monitoringTemp = -AppConst.ABSOL_ZERO;
 		public int alertDiffTemp = 250;
 		public int alertTime = 5;
 		public int CaseLepton = AppConst.initCaseLepton;
@@ -53,14 +53,14 @@ namespace PDCViewer
 									{AppConst.initKLepton3_2, AppConst.initKLepton3_1, AppConst.initKLepton3_0},
 									{AppConst.initKLepton4_2, AppConst.initKLepton4_1, AppConst.initKLepton4_0},
 									{AppConst.initKLepton5_2, AppConst.initKLepton5_1, AppConst.initKLepton5_0} };
-		public int WLepton = 0;									//（仕様追加用）Lepton温度補正パラメータ
+		public int WLepton = AppConst.initWLepton;	//（仕様追加用）Lepton温度補正パラメータ
 		/// <summary>
 		/// In hundredths, so -300..300 is -3.00 to +3.00 degrees.
 		/// </summary>
 		public int digitsTempBase = AppConst.initDigitsTempBase;	// Digits測定温度補正制御（-3.00℃～＋3.00℃）
 
-		public int stepTempWLepton = 10;						//（仕様追加用）温度補正パラメータ
-		public int stepTimeWLepton = 180000;					//（仕様追加用）時間補正パラメータ
+		public int stepTempWLepton = AppConst.initStepTempWLepton;	//（仕様追加用）温度補正パラメータ
+		public int stepTimeWLepton = AppConst.initStepTimeWLepton;	//（仕様追加用）時間補正パラメータ
 
 		public double[] WaterPoint = { 166.0, 186.0 };
 
@@ -99,7 +99,7 @@ namespace PDCViewer
 			else if(WLepton == 0)
 			{
 				stepTempWLepton = 0;
-				stepTimeWLepton = 180000;
+				stepTimeWLepton = AppConst.initStepTimeWLepton;
 			}
 			else
 			{

@@ -19,14 +19,18 @@ namespace PDCViewer
         public int TrimBottom; //ボトム切り取りライン本数
         public int TrimLeft; //レフト切り取りライン本数
         public int TrimRight; //ライト切り取りライン本数
-        public int CaseNum = 3; //Lepton 使用形態（ケース1～6　0～5、ステータスに該当せず 3）
+        public int CaseNum = AppConst.initCaseLepton; //Lepton 使用形態（ケース1～6　0～5、ステータスに該当せず 3）
         public int[] Threshold = new int[4]; //閾値温度
         #region 設定無し　…の場合
-        public int[] initThreLepton = {1700, 2000, 0, 0}; //初期
+        public int[] initThreLepton = {AppConst.initThreLepton1, AppConst.initThreLepton2, AppConst.initThreLepton3, AppConst.initThreLepton4}; //初期
         #endregion 設定無し
         public float[,] KLepton = new float[5, 3]; //温度補正係数 5行3列（①：正常温度範囲 ②：スイッチ制御温度範囲 ③：ファンスピード大OFF範囲 ④～⑤：スペア）
         #region 設定無し　…の場合
-        public float[,] initKLepton = {{0.0066f, -0.3298f, 5.5758f}, {0.0045f, -0.2575f, 4.9799f}, {0.0013f, -0.109f, 3.2656f}, {0f, 0f, 0f}, {0f, 0f, 0f}}; //初期
+        public float[,] initKLepton = {{AppConst.initKLepton1_2, AppConst.initKLepton1_1, AppConst.initKLepton1_0},
+                                       {AppConst.initKLepton2_2, AppConst.initKLepton2_1, AppConst.initKLepton2_0},
+                                       {AppConst.initKLepton3_2, AppConst.initKLepton3_1, AppConst.initKLepton3_0},
+                                       {AppConst.initKLepton4_2, AppConst.initKLepton4_1, AppConst.initKLepton4_0},
+                                       {AppConst.initKLepton5_2, AppConst.initKLepton5_1, AppConst.initKLepton5_0}}; //初期
         #endregion 設定無し
         public bool WarmingUpFlg; //1:待機中, 0:運転中、
         public int WLepton; //Wind speed
@@ -52,7 +56,7 @@ namespace PDCViewer
             FrameCount = buff.Length >= 48 ? (buff[47] << 16 | buff[44] << 8 | buff[45]) : 0;
             // With an 80-pixel-wide sensor, the counter is divided by three. For example, 300
             // becomes 100.
-            if (thermalWidth == 80) FrameCount = (int)FrameCount / 3;
+            if (thermalWidth == AppConst.THERMAL_WIDTH_S) FrameCount = (int)FrameCount / 3;
 
             //③ レプトンアッセンブリ温度（ACC周辺の温度）
             FPA_Temp = buff.Length >= 54 ? ((buff[52] << 8) | buff[53]) : 0;
@@ -91,12 +95,12 @@ namespace PDCViewer
             TrimRight = buff.Length >= 322 ? buff[321] : 0;
             
             //⑨ ケース番号 (ステータスに該当せず 3)
-            int caseNum = buff.Length >= 250 ? (((buff[248] & 0xFF) << 8) | buff[249] & 0xFF) : 3; //Lepton 使用形態（ケース1～6　0～5、ステータスに該当せず 3）
+            int caseNum = buff.Length >= 250 ? (((buff[248] & 0xFF) << 8) | buff[249] & 0xFF) : AppConst.initCaseLepton; //Lepton 使用形態（ケース1～6　0～5、ステータスに該当せず 3）
             // A case value of zero means the block is unset, so the thresholds and coefficients
             // fall back to the defaults.
             if (caseNum == 0) //初期のオール0状態
             {
-                CaseNum = 3;
+                CaseNum = AppConst.initCaseLepton;
                 for (int i = 0; i < 4; i++) Threshold[i] = initThreLepton[i];
                 for (int i = 0; i < 5; i++)
                 {

@@ -259,7 +259,7 @@ namespace PDCViewer
 		private void viewTime_Starting()
 		{
 			// The display is restored to minutes with the default of 50.
-			this.tbTimer.Text = 50.ToString();
+			this.tbTimer.Text = AppConst.LOG_TIMER_DEFAULT.ToString();
 			this.lbTimer.Content = LBTIMER_STARTING;
 		}
 		/// </FuncA:viewTime_Starting()>

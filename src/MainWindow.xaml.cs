@@ -555,7 +555,7 @@ namespace PDCViewer
             }
             // Each search runs for 5000 ms, which is shorter than the 10 s tick. A round normally
             // finishes before the next one starts.
-            searchCam.StartSearchCam(5000, new PDCam_SearchCam.OnDiscover(SearchCam_onDiscover), new PDCam_SearchCam.OnTimeout(SearchCam_onTimeout));
+            searchCam.StartSearchCam(AppConst.DEFAULT_SEARCH_TIMEOUT_MS, new PDCam_SearchCam.OnDiscover(SearchCam_onDiscover), new PDCam_SearchCam.OnTimeout(SearchCam_onTimeout));
         }
 
         private void SearchCam_onDiscover(PDCam_SearchCam.DiscoverCamStatus camStatus)
@@ -983,7 +983,7 @@ namespace PDCViewer
         private void DockPanel_MouseDown(object sender, MouseButtonEventArgs e)
         {
             timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromMilliseconds(700);
+            timer.Interval = TimeSpan.FromMilliseconds(AppConst.LONG_PRESS_TIME_MS);
             timer.Tick += (object s, EventArgs args) =>
             {
                 timer.Stop();
@@ -1150,7 +1150,7 @@ namespace PDCViewer
                 {
                     // Digits view is allowed only within 60 s of the display's last adjust.
                     // Otherwise the radio is set back to the current mode.
-                    if (selectedDisp.lastAdjustTime != null && (DateTime.Now - selectedDisp.lastAdjustTime)?.TotalSeconds <= 60)
+                    if (selectedDisp.lastAdjustTime != null && (DateTime.Now - selectedDisp.lastAdjustTime)?.TotalSeconds <= AppConst.withinAdjustTime)
                     {
                         viewmode = ViewMode.Temp_Digits;
                         ugDigitsTempBase.Visibility = Visibility.Visible;

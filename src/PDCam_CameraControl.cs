@@ -378,8 +378,8 @@ namespace PDCViewer
             if (recvData.Length == THERMAL_SIZE_BYTE_S) thermalType = 1;
 
             char[] array = new char[thermalType == 1 ? THERMAL_SIZE_S : THERMAL_SIZE];
-            image_width = thermalType == 0 ? 160 : 80;                  //タイプより画像サイズ取得
-            image_height = thermalType == 0 ? 120 : 60;
+            image_width = thermalType == 0 ? AppConst.THERMAL_WIDTH : AppConst.THERMAL_WIDTH_S;    //タイプより画像サイズ取得
+            image_height = thermalType == 0 ? AppConst.THERMAL_HEIGHT : AppConst.THERMAL_HEIGHT_S;
             if (thermalType == 0)      //赤外線画像　※NバージョンとHバージョンの画像フォーマットと利き角が異なり
             {
                 // 画像幅が4byteずつずれる(プロトコル上の仕様)
