@@ -384,7 +384,7 @@ namespace PDCViewer
 		// 移動平均値を取得
 		public double getAve()
 		{
-			return (double)mAve;
+			return mAve;
 		}
 
 		public bool isSetBeforeFFCAve()

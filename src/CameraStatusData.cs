@@ -56,7 +56,7 @@ namespace PDCViewer
             FrameCount = buff.Length >= 48 ? (buff[47] << 16 | buff[44] << 8 | buff[45]) : 0;
             // With an 80-pixel-wide sensor, the counter is divided by three. For example, 300
             // becomes 100.
-            if (thermalWidth == AppConst.THERMAL_WIDTH_S) FrameCount = (int)FrameCount / 3;
+            if (thermalWidth == AppConst.THERMAL_WIDTH_S) FrameCount = FrameCount / 3;
 
             //③ レプトンアッセンブリ温度（ACC周辺の温度）
             FPA_Temp = buff.Length >= 54 ? ((buff[52] << 8) | buff[53]) : 0;

@@ -427,7 +427,7 @@ namespace PDCViewer
                 {
                     if (cam.CamDispCtrlIndex >= 0)
                     {
-                        camDispList[(int)cam.CamDispCtrlIndex].Start(cam, saveFolderPath, Settings.Default.hasReloaded);
+                        camDispList[cam.CamDispCtrlIndex].Start(cam, saveFolderPath, Settings.Default.hasReloaded);
                     }
                 }
                 // The flag is cleared so an ordinary later launch does not reconnect; it is
@@ -691,9 +691,7 @@ namespace PDCViewer
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
-                    object obj = bf.Deserialize(fs);
-                    fs.Close();
-                    return obj;
+                    return bf.Deserialize(fs);
                 }
             }
             catch (Exception e)

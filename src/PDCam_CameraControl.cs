@@ -202,7 +202,7 @@ namespace PDCViewer
                                 if (recvBytes == 8)
                                 {
                                     recvCmd = (UInt32)((tmpByte[0] << 24) | (tmpByte[1] << 16) | (tmpByte[2] << 8) | (tmpByte[3]));
-                                    recvPayloadLength = (int)((tmpByte[4] | (tmpByte[5] << 8) | (tmpByte[6] << 16) | (tmpByte[7] << 24)));
+                                    recvPayloadLength = tmpByte[4] | (tmpByte[5] << 8) | (tmpByte[6] << 16) | (tmpByte[7] << 24);
                                     if (recvCmd == CMD_R_IMAGE)
                                     {
                                         recvPayloadLength += 16;
@@ -340,9 +340,8 @@ namespace PDCViewer
                 {
                     if (camLength > 0)
                     {
-                        int length = camLength;
-                        byte[] colorJpeg = new byte[length];
-                        Array.Copy(payload, recvPos, colorJpeg, 0, length);
+                        byte[] colorJpeg = new byte[camLength];
+                        Array.Copy(payload, recvPos, colorJpeg, 0, camLength);
                         colorBmpSrc = new JpegBitmapDecoder(new MemoryStream(colorJpeg), BitmapCreateOptions.None, BitmapCacheOption.Default).Frames[0];
                     }
                     else
