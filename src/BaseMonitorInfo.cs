@@ -470,7 +470,7 @@ namespace PDCViewer
 									   { 0.0000,  0.0000,  0.0000 } } };
 			// Cubic a*v^3+b*v^2+c*v in degrees, back to hundredths, plus mDelta. Example,
 			// 160-wide, reading 1500 (v=15): segment 0 gives (0.0066*15-0.3298)*15+5.5758 =
-			// 2.1153, *15 = 31.73 -> 3172.
+			// 2.1138, *15 = 31.707 -> 3170.
 			double val = monitor / 100.0;	// 理論値を算出するため、浮動小数に変換
 
 			// Selects the coefficient set: index 0 for 80-wide sensors, 1 for any other width.
